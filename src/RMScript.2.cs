@@ -1,0 +1,20 @@
+using RandomMapBuilder;
+
+public partial class RMScript : RandomMap
+{
+	private void SetupHumanPlayer(int playerId)
+	{
+		UtilsCH_ForbidAllUnits(playerId);
+		UtilsCH_DisableAllCivTech(playerId);
+
+		CreateTrigger("Force_Age_3_P" + playerId, true, true, false, 4, false, false);
+		TriggerEffect_SetTechStatus(playerId, UtilsCH_GetAgeTechID(playerId, 1), 2);
+		TriggerEffect_SetTechStatus(playerId, UtilsCH_GetAgeTechID(playerId, 2), 2);
+		TriggerEffect_SetTechStatus(playerId, UtilsCH_GetAgeTechID(playerId, 3), 2);
+
+		if (playerId == _mainPlayerId)
+		{
+			UtilsCH_EnableUnitTypeBySuffix(playerId, "Bldg_Fortress");
+		}
+	}
+}
