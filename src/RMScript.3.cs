@@ -2613,6 +2613,66 @@ public partial class RMScript : RandomMap
 
 	#region ProtoTypes
 
+	// Proto unit name to the kind of its attack: each civ's fortress, guard tower and units, then the
+	// neutral guardians of player 0.
+	public Dictionary<string, UnitAttackInfo> ProtoUnitAttackInfo = new Dictionary<string, UnitAttackInfo>(StringComparer.OrdinalIgnoreCase)
+
+	{
+		{ "Greek_Bldg_Fortress",UnitAttackInfo.None},
+		{ "Greek_Bldg_GuardTower",UnitAttackInfo.None},
+		{ "Greek_Unit_Hoplite",UnitAttackInfo.Melee},
+		{ "Greek_Unit_Hippikon",UnitAttackInfo.Melee},
+		{ "Greek_Unit_Toxotai",UnitAttackInfo.Ranged},
+		{ "Greek_Unit_Peltast",UnitAttackInfo.Ranged},
+		{ "Egypt_Bldg_Fortress",UnitAttackInfo.None},
+		{ "Egypt_Bldg_GuardTower",UnitAttackInfo.None},
+		{ "Egypt_Unit_Axeman",UnitAttackInfo.Melee},
+		{ "Egypt_Unit_CamelRider",UnitAttackInfo.Melee},
+		{ "Egypt_Unit_Slinger",UnitAttackInfo.Ranged},
+		{ "Egypt_Unit_ChariotArcher",UnitAttackInfo.Ranged},
+		{ "Celt_Bldg_Fortress",UnitAttackInfo.None},
+		{ "Celt_Bldg_GuardTower",UnitAttackInfo.None},
+		{ "Celt_Unit_Swordsman",UnitAttackInfo.Melee},
+		{ "Celt_Unit_Horseman",UnitAttackInfo.Melee},
+		{ "Celt_Unit_Bowman",UnitAttackInfo.Ranged},
+		{ "Celt_Unit_Slinger",UnitAttackInfo.Ranged},
+		{ "Persia_Bldg_Fortress",UnitAttackInfo.None},
+		{ "Persia_Bldg_GuardTower",UnitAttackInfo.None},
+		{ "Persia_Unit_Spearman",UnitAttackInfo.Melee},
+		{ "Persia_Unit_Cataphract",UnitAttackInfo.Melee},
+		{ "Persia_Unit_Bowman",UnitAttackInfo.Ranged},
+		{ "Persia_Unit_MountedArcher",UnitAttackInfo.Ranged},
+		{ "Roman_Bldg_Fortress",UnitAttackInfo.None},
+		{ "Roman_Bldg_GuardTower",UnitAttackInfo.None},
+		{ "Roman_Unit_Swordsman",UnitAttackInfo.Melee},
+		{ "Roman_Unit_Horseman",UnitAttackInfo.Melee},
+		{ "Roman_Unit_Archer",UnitAttackInfo.Ranged},
+		{ "Roman_Unit_Slinger",UnitAttackInfo.Ranged},
+		{ "Babylon_Bldg_Fortress",UnitAttackInfo.None},
+		{ "Babylon_Bldg_GuardTower",UnitAttackInfo.None},
+		{ "Babylon_Unit_Swordsman",UnitAttackInfo.Melee},
+		{ "Babylon_Unit_Horseman",UnitAttackInfo.Melee},
+		{ "Babylon_Unit_Archer",UnitAttackInfo.Ranged},
+		{ "Babylon_Unit_Slinger",UnitAttackInfo.Ranged},
+		{ "Norse_Bldg_Fortress",UnitAttackInfo.None},
+		{ "Norse_Bldg_GuardTower",UnitAttackInfo.None},
+		{ "Norse_Unit_Swordsman",UnitAttackInfo.Melee},
+		{ "Norse_Unit_Horseman",UnitAttackInfo.Melee},
+		{ "Norse_Unit_Archer",UnitAttackInfo.Ranged},
+		{ "Norse_Unit_Slinger",UnitAttackInfo.Ranged},
+		{ "India_Bldg_Fortress",UnitAttackInfo.None},
+		{ "India_Bldg_GuardTower",UnitAttackInfo.None},
+		{ "India_Unit_Swordsman",UnitAttackInfo.Melee},
+		{ "India_Unit_Horseman",UnitAttackInfo.Melee},
+		{ "India_Unit_Archer",UnitAttackInfo.Ranged},
+		{ "India_Unit_Slinger",UnitAttackInfo.Ranged},
+		{ "Nugget_Npc_Hippikon",UnitAttackInfo.Melee},
+		{ "Nugget_Npc_GuardWolf",UnitAttackInfo.Melee},
+		{ "Nugget_Npc_RaiderChief",UnitAttackInfo.Melee},
+		{ "Nugget_Npc_BanditArcher",UnitAttackInfo.Ranged},
+		{ "Nugget_Npc_BadariSlinger",UnitAttackInfo.Ranged}
+	};
+
 	#endregion ProtoTypes
 
 }
