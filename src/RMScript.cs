@@ -76,7 +76,8 @@ public partial class RMScript : RandomMap
 
         _coopPlayerId = VariableGet("CoopPlayerID", -1);
         // Coop needs both a given CoopPlayerID and a human in that slot. An AI in the coop slot
-        // leaves _isMapCoop false, so the coop ID is left out of the settings log.
+        // leaves _isMapCoop false, so the coop ID is left out of the settings log and that player
+        // is not set up as a human player.
         _isMapCoop = _coopPlayerId != -1 && IsPlayerHuman(_coopPlayerId);
 
         PostInitSetup();
@@ -102,10 +103,15 @@ public partial class RMScript : RandomMap
             Info("MAP SETTINGS: bIsREPEAT:[" + _bIsRepeat.ToString() + "], bIsELITE:[" + _bIsElite.ToString() + "], bIsLEGENDARY:[" + _bIsLegendary.ToString() + "], region:[" + region + "], MainPlayerID:[" + _mainPlayerId + "]");
         }
 
-        // Lighting, enemy AI and guardian tuning all run before the human player is set up.
+        // Lighting, enemy AI and guardian tuning all run before the human players are set up; in
+        // a coop map the coop player is set up after the main player.
         CommonMapSetup(_bIsRepeat, _bIsElite, _bIsLegendary);
 
         SetupHumanPlayer(_mainPlayerId);
+        if (_isMapCoop)
+        {
+            SetupHumanPlayer(_coopPlayerId);
+        }
     }
     
     //Start: TriggerEfect Functions: These are what generators will use to add configured effects to scenario.
@@ -205,7 +211,7 @@ public partial class RMScript : RandomMap
 	}
 	public void TriggerEffect_PlayerDestroyAllUnits(int playerID)
 	{
-		AddTriggerEffect("Player Destroy All Buildings");
+		AddTriggerEffect("Player Destroy All Units");
 		SetTriggerEffectParamInt("Player", playerID, false);
 	}
 	public void TriggerEffect_PlayerDestroyAllBuildings(int playerID)
