@@ -54,9 +54,10 @@ public partial class RMScript : RandomMap
 	private List<string> UtilsCH_GetCivUnits(int playerId)
 	{
 		List<string> units = new List<string>();
+		string prefix = UtilsCH_GetCivName(playerId) + "_";
 		foreach (string unit in ProtoUnitAttackInfo.Keys)
 		{
-			if (unit.StartsWith(UtilsCH_GetCivName(playerId) + "_", StringComparison.OrdinalIgnoreCase))
+			if (unit.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
 			{
 				units.Add(unit);
 			}
@@ -132,9 +133,10 @@ public partial class RMScript : RandomMap
 	private void UtilsCH_DisableAllCivTech(int playerId)
 	{
 		UtilsCH_CreateTrigger();
+		string civName = UtilsCH_GetCivName(playerId);
 		foreach (KeyValuePair<string, int> tech in TechTreeId)
 		{
-			if (tech.Key.StartsWith(UtilsCH_GetCivName(playerId), StringComparison.OrdinalIgnoreCase))
+			if (tech.Key.StartsWith(civName, StringComparison.OrdinalIgnoreCase))
 			{
 				TriggerEffect_SetTechStatus(playerId, tech.Value, (int) TechStatus.Unobtainable);
 			}
@@ -152,6 +154,7 @@ public partial class RMScript : RandomMap
 		}
 
 		string prefix = UtilsCH_GetCivName(playerId) + "Tech";
+		string suffix = m_LevelSuffixes[techLevelSet.Level - 1];
 		foreach (KeyValuePair<string, int> tech in TechTreeId)
 		{
 			string name = tech.Key;
@@ -159,7 +162,7 @@ public partial class RMScript : RandomMap
 			{
 				name = name.Substring(0, name.Length - "_Shadow".Length);
 			}
-			if (name.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) && name.EndsWith(m_LevelSuffixes[techLevelSet.Level - 1], StringComparison.OrdinalIgnoreCase))
+			if (name.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) && name.EndsWith(suffix, StringComparison.OrdinalIgnoreCase))
 			{
 				TriggerEffect_SetTechStatus(playerId, tech.Value, force ? m_TechStatusActive : m_TechStatusObtainable);
 			}
