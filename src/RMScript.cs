@@ -451,14 +451,13 @@ public partial class RMScript : RandomMap
         {
             if (!string.IsNullOrEmpty(sTeams))
             {
-                string[] list = sTeams.Split(',');
+                // A non-numeric or empty entry, such as the trailing entry in "2,", is skipped; a
+                // list with no numeric entry falls back to team 1 below.
+                string[] list = Array.FindAll(sTeams.Split(','), s => int.TryParse(s, out _));
                 if (list.Length > 0)
                 {
                     foreach (string teamStr in list)
                     {
-                        // Convert.ToInt32 throws on a non-numeric or empty entry, such as the
-                        // trailing entry in "2,". Any team set up before the bad entry stays set
-                        // up, and the catch then sets up team 1 as well.
                         int tmp = Convert.ToInt32(teamStr) - 1;
                         SetupAiEnemy(bIsRepeat, bIsElite, bIsLegendary, tmp);
                     }

@@ -96,6 +96,10 @@ public class MainTests
         Assert.Contains(both.Triggers, t => t.Name == "UtilsEC_Market_P2_FoodToWood");
         Assert.Contains(both.Triggers, t => t.Name == "UtilsEC_Market_P3_FoodToWood");
 
+        RMScript skipped = ScriptRun.Main(scenario, "EnemyTeamID=2,x,3,");
+        Assert.Single(skipped.Triggers, t => t.Name == "UtilsEC_Market_P2_FoodToWood");
+        Assert.Contains(skipped.Triggers, t => t.Name == "UtilsEC_Market_P3_FoodToWood");
+
         RMScript bad = ScriptRun.Main(scenario, "EnemyTeamID=x");
         Assert.Contains("info: There wasn't a vaild EnemyTeamID", bad.Output);
         Assert.Contains(bad.Triggers, t => t.Name == "UtilsEC_Market_P2_FoodToWood");
