@@ -51,11 +51,9 @@ public partial class RMScript : RandomMap
         Class questTargets = new Class("questTargets");
         Class nuggets = new Class("nuggets");
 
-        ClassDistanceConstraint distquestTargets = new ClassDistanceConstraint("quest target constraint", questTargets,
-            (int)30);
+        ClassDistanceConstraint distquestTargets = new ClassDistanceConstraint("quest target constraint", questTargets, 30);
 
-        ClassDistanceConstraint distNuggets = new ClassDistanceConstraint("avoidNuggets", nuggets,
-            (int)5);
+        ClassDistanceConstraint distNuggets = new ClassDistanceConstraint("avoidNuggets", nuggets, 5);
 
         // Quest Target 
         PlaceExternalObjects(questTargets);
@@ -244,10 +242,10 @@ public partial class RMScript : RandomMap
 		// to the "Event" parameter.
 		AddTriggerEffect("Counter:Add Timer");
 		SetTriggerEffectParam("Name", strName, false);
-		SetTriggerEffectParamInt("Start", (int)startTime, false);
-		SetTriggerEffectParamInt("Stop", (int)endTime, false);
+		SetTriggerEffectParamInt("Start", startTime, false);
+		SetTriggerEffectParamInt("Stop", endTime, false);
 		SetTriggerEffectParam("Msg", strMsg, false);
-		SetTriggerEffectParamInt("Event", (int)eventID, false);
+		SetTriggerEffectParamInt("Event", eventID, false);
 	}
 	public void TriggerEffect_SetLighting(string setName, float fadeTime)
 	{
@@ -458,8 +456,7 @@ public partial class RMScript : RandomMap
                 {
                     foreach (string teamStr in list)
                     {
-                        int tmp = Convert.ToInt32(teamStr) - 1;
-                        SetupAiEnemy(bIsRepeat, bIsElite, bIsLegendary, tmp);
+                        SetupAiEnemy(bIsRepeat, bIsElite, bIsLegendary, Convert.ToInt32(teamStr) - 1);
                     }
                 }
                 else
@@ -472,7 +469,7 @@ public partial class RMScript : RandomMap
                 throw new Exception("Invalid EnemyTeamID");
             }
         }
-        catch (Exception e)
+        catch (Exception)
         {
             Info("There wasn't a vaild EnemyTeamID");
             // The fallback team ID 1 is already 0-based, so it is the same team an EnemyTeamID of
@@ -815,8 +812,7 @@ public partial class RMScript : RandomMap
         // only the trigger and effects are skipped.
         if (upgradeTech)
         {
-            TechLevelSet upTo = new TechLevelSet(age);
-            UtilsCH_UpgradeTech(playerId, upTo);
+            UtilsCH_UpgradeTech(playerId, new TechLevelSet(age));
         }
 
         if (age < 1)
