@@ -604,8 +604,8 @@ public partial class RMScript : RandomMap
                 if (!IsPlayerHuman(pid))
                 {
                     Info("SetEnemyDPSHandlers: player:[" + pid + "] team: [" + nTeam + "]");
-                    List<string> mCav = UtilsCH_GetMilitaryByAttackType(pid, UnitAttackInfo.Melee);
-                    List<string> r = UtilsCH_GetMilitaryByAttackType(pid, UnitAttackInfo.Ranged);
+                    List<string> meleeUnits = UtilsCH_GetMilitaryByAttackType(pid, UnitAttackInfo.Melee);
+                    List<string> rangedUnits = UtilsCH_GetMilitaryByAttackType(pid, UnitAttackInfo.Ranged);
                     // Handlers are added once for each human player, including slot 0. In a coop
                     // game with two humans, each call below is made twice for the same AI player.
                     for (int otherPid = 0; otherPid < cNumberPlayers; otherPid++)
@@ -617,24 +617,24 @@ public partial class RMScript : RandomMap
                             // and 50 and 0.2 at 80, 120, 160 and 180.
                             if (bIsLegendary)
                             {
-                                UtilsCT_ModifyUnitDPS(pid, mCav, -0.2f, -0.2f, -0.2f, -0.2f);
-                                UtilsCT_ModifyUnitDPS(pid, r, -0.2f, -0.2f, -0.2f, -0.2f, false);
+                                UtilsCT_ModifyUnitDPS(pid, meleeUnits, -0.2f, -0.2f, -0.2f, -0.2f);
+                                UtilsCT_ModifyUnitDPS(pid, rangedUnits, -0.2f, -0.2f, -0.2f, -0.2f, false);
 
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, mCav, pid, otherPid, 30);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, mCav, pid, otherPid, 40);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, mCav, pid, otherPid, 50);
-                                UtilsCT_SetDPSPopCheckToggle(0.2f, mCav, pid, otherPid, 80);
-                                UtilsCT_SetDPSPopCheckToggle(0.2f, mCav, pid, otherPid, 120);
-                                UtilsCT_SetDPSPopCheckToggle(0.2f, mCav, pid, otherPid, 160);
-                                UtilsCT_SetDPSPopCheckToggle(0.2f, mCav, pid, otherPid, 180);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, meleeUnits, pid, otherPid, 30);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, meleeUnits, pid, otherPid, 40);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, meleeUnits, pid, otherPid, 50);
+                                UtilsCT_SetDPSPopCheckToggle(0.2f, meleeUnits, pid, otherPid, 80);
+                                UtilsCT_SetDPSPopCheckToggle(0.2f, meleeUnits, pid, otherPid, 120);
+                                UtilsCT_SetDPSPopCheckToggle(0.2f, meleeUnits, pid, otherPid, 160);
+                                UtilsCT_SetDPSPopCheckToggle(0.2f, meleeUnits, pid, otherPid, 180);
 
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, r, pid, otherPid, 30, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, r, pid, otherPid, 40, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, r, pid, otherPid, 50, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.2f, r, pid, otherPid, 80, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.2f, r, pid, otherPid, 120, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.2f, r, pid, otherPid, 160, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.2f, r, pid, otherPid, 180, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, rangedUnits, pid, otherPid, 30, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, rangedUnits, pid, otherPid, 40, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, rangedUnits, pid, otherPid, 50, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.2f, rangedUnits, pid, otherPid, 80, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.2f, rangedUnits, pid, otherPid, 120, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.2f, rangedUnits, pid, otherPid, 160, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.2f, rangedUnits, pid, otherPid, 180, false);
                             }
                             else if (bIsRepeat)
                             {
@@ -648,40 +648,40 @@ public partial class RMScript : RandomMap
                                     bonusDps = -0.5f;
                                 }
 
-                                UtilsCT_ModifyUnitDPS(pid, mCav, bonusDps, bonusDps, bonusDps, bonusDps);
-                                UtilsCT_ModifyUnitDPS(pid, r, bonusDps, bonusDps, bonusDps, bonusDps, false);
+                                UtilsCT_ModifyUnitDPS(pid, meleeUnits, bonusDps, bonusDps, bonusDps, bonusDps);
+                                UtilsCT_ModifyUnitDPS(pid, rangedUnits, bonusDps, bonusDps, bonusDps, bonusDps, false);
 
                                 // The repeat toggles are 0.1 at 30, 0.05 at 40 and 50, and 0.1 at
                                 // 80, 120 and 160, applied alike to the melee and ranged lists.
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, mCav, pid, otherPid, 30);
-                                UtilsCT_SetDPSPopCheckToggle(0.05f, mCav, pid, otherPid, 40);
-                                UtilsCT_SetDPSPopCheckToggle(0.05f, mCav, pid, otherPid, 50);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, r, pid, otherPid, 30, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.05f, r, pid, otherPid, 40, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.05f, r, pid, otherPid, 50, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, mCav, pid, otherPid, 80);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, mCav, pid, otherPid, 120);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, mCav, pid, otherPid, 160);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, r, pid, otherPid, 80, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, r, pid, otherPid, 120, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, r, pid, otherPid, 160, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, meleeUnits, pid, otherPid, 30);
+                                UtilsCT_SetDPSPopCheckToggle(0.05f, meleeUnits, pid, otherPid, 40);
+                                UtilsCT_SetDPSPopCheckToggle(0.05f, meleeUnits, pid, otherPid, 50);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, rangedUnits, pid, otherPid, 30, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.05f, rangedUnits, pid, otherPid, 40, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.05f, rangedUnits, pid, otherPid, 50, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, meleeUnits, pid, otherPid, 80);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, meleeUnits, pid, otherPid, 120);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, meleeUnits, pid, otherPid, 160);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, rangedUnits, pid, otherPid, 80, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, rangedUnits, pid, otherPid, 120, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, rangedUnits, pid, otherPid, 160, false);
                             }
                             else
                             {
                                 // A first run starts at -0.3, with toggles only at 40 through 70:
                                 // 0.1, 0.05, 0.05 and 0.1.
-                                UtilsCT_ModifyUnitDPS(pid, mCav, -0.3f, -0.3f, -0.3f, -0.3f);
-                                UtilsCT_ModifyUnitDPS(pid, r, -0.3f, -0.3f, -0.3f, -0.3f, false);
+                                UtilsCT_ModifyUnitDPS(pid, meleeUnits, -0.3f, -0.3f, -0.3f, -0.3f);
+                                UtilsCT_ModifyUnitDPS(pid, rangedUnits, -0.3f, -0.3f, -0.3f, -0.3f, false);
 
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, mCav, pid, otherPid, 40);
-                                UtilsCT_SetDPSPopCheckToggle(0.05f, mCav, pid, otherPid, 50);
-                                UtilsCT_SetDPSPopCheckToggle(0.05f, mCav, pid, otherPid, 60);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, mCav, pid, otherPid, 70);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, meleeUnits, pid, otherPid, 40);
+                                UtilsCT_SetDPSPopCheckToggle(0.05f, meleeUnits, pid, otherPid, 50);
+                                UtilsCT_SetDPSPopCheckToggle(0.05f, meleeUnits, pid, otherPid, 60);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, meleeUnits, pid, otherPid, 70);
 
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, r, pid, otherPid, 40, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.05f, r, pid, otherPid, 50, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.05f, r, pid, otherPid, 60, false);
-                                UtilsCT_SetDPSPopCheckToggle(0.1f, r, pid, otherPid, 70, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, rangedUnits, pid, otherPid, 40, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.05f, rangedUnits, pid, otherPid, 50, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.05f, rangedUnits, pid, otherPid, 60, false);
+                                UtilsCT_SetDPSPopCheckToggle(0.1f, rangedUnits, pid, otherPid, 70, false);
                             }
                         }
                     }
